@@ -1,6 +1,5 @@
 using System;
 
-using WP7AccelerometerService;
 using System.ServiceModel;
 
 namespace WP7AccelerometerService
